@@ -67,10 +67,10 @@ namespace Converter
 			}
 
 			// Column 5 uses a decimal comma, in seconds. "0,5" gives 500 ms.
-			int delay = (int)(Single.Parse(matches[0].Groups[1].Value.Replace(",", "."), CultureInfo.InvariantCulture) * 1000);
+			int delay = (int)Math.Round(Single.Parse(matches[0].Groups[1].Value.Replace(",", "."), CultureInfo.InvariantCulture) * 1000);
 
 			seconds += minutes * 60;
-			int mills = (int)(seconds * 1000);
+			int mills = (int)Math.Round(seconds * 1000);
 			// The delay is subtracted from the show time. For example, "01:05.50" with "0,5" gives
 			// 65500 - 500 = 65000 ms. The result can be negative.
 			mills -= delay;

@@ -76,7 +76,7 @@ namespace Converter
 			double centiseconds = Math.Round(double.Parse(matches[0].Groups[3].Value.Replace(",", "."), CultureInfo.InvariantCulture),2, MidpointRounding.AwayFromZero);
 			
 			seconds += minutes * 60;
-			int mills = (int)((centiseconds + seconds * 60) * 1000);
+			int mills = (int)Math.Round((centiseconds + seconds * 60) * 1000);
 			// Column 7 becomes the PyroItem name, and the description is stored in its angle
 			// field.
 			string name = substr[6];

@@ -106,7 +106,7 @@ namespace Converter
 			int minutes = int.Parse(matches[0].Groups[1].Value);
 			// Column 3 is "MM.SS,cc". For example, "01.05,25" gives 1*60 + 5.25 = 65.25 s, which
 			// is 65250 ms.
-			int time = (int)((Math.Round(double.Parse(matches[0].Groups[2].Value.Replace(",", "."), CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero) + minutes * 60) * 1000);
+			int time = (int)Math.Round((Math.Round(double.Parse(matches[0].Groups[2].Value.Replace(",", "."), CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero) + minutes * 60) * 1000);
 			matches = col3_regex.Matches(substr[3]);
 			if (matches.Count == 0 || matches[0].Groups.Count != 1)
 			{

@@ -55,7 +55,7 @@ namespace Converter
 			double centiseconds = Math.Round(double.Parse(matches[0].Groups[3].Value.Replace(",", "."), CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero);
 
 			seconds += minutes * 60;
-			int mills = (int)((centiseconds + seconds * 60) * 1000);
+			int mills = (int)Math.Round((centiseconds + seconds * 60) * 1000);
 			
 			matches = col1_regex.Matches(substr[1]);
 			if (matches.Count == 0 || matches[0].Groups.Count != 1)

@@ -35,13 +35,14 @@ namespace Converter.Tests
 		[Fact]
 		public void Format1ReadsPositionChannelAndTimeLessDelay()
 		{
-			var results = Run(new FileParserType1(), TextFile("12/345\t01:05.50\tx\tx\t0,5", "12/345\t1:05.50\tx\tx\t0,5"));
+			var results = Run(new FileParserType1(), TextFile("12/345\t01:05.50\tx\tx\t0,5", "12/345\t1:05.50\tx\tx\t0,5", "12/345\t01:05.24\tx\tx\t0,5", "12/345\t01:05.50\tx\tx\t8,03"));
 
 			DataItem item = results[0].item;
 			Assert.Equal((12, 345, 65000), (item.position, item.ch, item.delay));
 			Assert.Equal((1, 100, 2), (item.action, item.time, item.type));
 			Assert.Null(results[1].item);
 			Assert.Equal("Invalid col 2", results[1].msg);
+			Assert.Equal((64740, 57470), (results[2].item.delay, results[3].item.delay));
 		}
 
 		[Theory]
@@ -50,10 +51,11 @@ namespace Converter.Tests
 		public void Format2ReadsPositionChannelTimeAndPyroDescription(bool withPyroDesc)
 		{
 			string row = "1\t00:01:05.250\tx\tx\tx\t3\tComet\t2,5\tx\tx\tx\tx\t12A\tCH7";
-			var results = Run(new FileParserType2(withPyroDesc), TextFile(row + "\tdesc", row));
+			var results = Run(new FileParserType2(withPyroDesc), TextFile(row + "\tdesc", row, row.Replace("05.250", "05.270")));
 
 			DataItem item = results[0].item;
 			Assert.Equal((12, 7, 65250), (item.position, item.ch, item.delay));
+			Assert.Equal(65270, results[2].item.delay);
 			if (!withPyroDesc)
 			{
 				Assert.IsType<DataItem>(item);
@@ -73,7 +75,7 @@ namespace Converter.Tests
 			Assert.Equal(3, results.Count);
 			Assert.Equal((null, ""), results[0]);
 			PyroItem pyro = Assert.IsType<PyroItem>(results[1].item);
-			Assert.Equal((12, 7, 65280, 0), (pyro.position, pyro.ch, pyro.delay, pyro.id));
+			Assert.Equal((12, 7, 65300, 0), (pyro.position, pyro.ch, pyro.delay, pyro.id));
 			Assert.Equal(("Comet", 3), (pyro.name, pyro.quantity));
 			Assert.Equal((null, "Invalid col 3"), results[2]);
 		}
@@ -81,14 +83,14 @@ namespace Converter.Tests
 		[Fact]
 		public void Format4SplitsAngleAndUsesCaliberAndGivenDefaults()
 		{
-			var results = Run(new FileParserType4(true), TextFile("0:01:05.25\t12\t7\tComet +15\t30mm", "0:01:05.25\t12\t7\tComet"), "3", "200", "5");
+			var results = Run(new FileParserType4(true), TextFile("0:01:05.25\t12\t7\tComet +15\t30mm", "0:01:05.27\t12\t7\tComet"), "3", "200", "5");
 
 			PyroItem pyro = Assert.IsType<PyroItem>(results[0].item);
 			Assert.Equal((12, 7, 65250), (pyro.position, pyro.ch, pyro.delay));
 			Assert.Equal(("+15", "30mm", 1), (pyro.angle, pyro.name, pyro.quantity));
 			Assert.Equal((3, 200, 5), (pyro.action, pyro.time, pyro.type));
 			pyro = (PyroItem)results[1].item;
-			Assert.Equal(("", ""), (pyro.angle, pyro.name));
+			Assert.Equal(("", "", 65270), (pyro.angle, pyro.name, pyro.delay));
 		}
 
 		[Fact]
