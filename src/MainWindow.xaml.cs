@@ -484,7 +484,7 @@ namespace Converter
 						}
 						log.WriteLine("]");
 					}
-					LogWindow.Items.Add("Wrote " + data.Count + " items");
+					LogWindow.Items.Add("Wrote " + id + " items");
 				}
 				else
 				{
