@@ -71,12 +71,12 @@ namespace Converter
 				msg = "Invalid col 2";
 				return null;
 			}
-			int minutes = int.Parse(matches[0].Groups[1].Value);
-			int seconds = int.Parse(matches[0].Groups[2].Value);
-			double centiseconds = Math.Round(double.Parse(matches[0].Groups[3].Value.Replace(",", "."), CultureInfo.InvariantCulture),2, MidpointRounding.AwayFromZero);
+			int hours = int.Parse(matches[0].Groups[1].Value);
+			int minutes = int.Parse(matches[0].Groups[2].Value);
+			double seconds = Math.Round(double.Parse(matches[0].Groups[3].Value.Replace(",", "."), CultureInfo.InvariantCulture),2, MidpointRounding.AwayFromZero);
 			
-			seconds += minutes * 60;
-			int mills = (int)Math.Round((centiseconds + seconds * 60) * 1000);
+			minutes += hours * 60;
+			int mills = (int)Math.Round((seconds + minutes * 60) * 1000);
 			// Column 7 becomes the PyroItem name, and the description is stored in its angle
 			// field.
 			string name = substr[6];

@@ -43,19 +43,19 @@ namespace Converter
 				msg = "invalid row";
 				return null;
 			}
-			// Column 1 must contain "M:SS:SS.cc"; only the first match is used.
+			// Column 1 must contain "H:MM:SS.cc"; only the first match is used.
 			MatchCollection matches = col0_regex.Matches(substr[0]);
 			if (matches.Count == 0 || matches[0].Groups.Count != 4)
 			{
 				msg = "Invalid col 1";
 				return null;
 			}
-			int minutes = int.Parse(matches[0].Groups[1].Value);
-			int seconds = int.Parse(matches[0].Groups[2].Value);
-			double centiseconds = Math.Round(double.Parse(matches[0].Groups[3].Value.Replace(",", "."), CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero);
+			int hours = int.Parse(matches[0].Groups[1].Value);
+			int minutes = int.Parse(matches[0].Groups[2].Value);
+			double seconds = Math.Round(double.Parse(matches[0].Groups[3].Value.Replace(",", "."), CultureInfo.InvariantCulture), 2, MidpointRounding.AwayFromZero);
 
-			seconds += minutes * 60;
-			int mills = (int)Math.Round((centiseconds + seconds * 60) * 1000);
+			minutes += hours * 60;
+			int mills = (int)Math.Round((seconds + minutes * 60) * 1000);
 			
 			matches = col1_regex.Matches(substr[1]);
 			if (matches.Count == 0 || matches[0].Groups.Count != 1)
