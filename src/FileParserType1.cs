@@ -18,7 +18,7 @@ namespace Converter
 		static Regex col4_regex = new Regex(@"(\d+,\d+)");
 		public int GetParserType()
 		{
-			return 1;
+			return Globals.FILE_FORMAT_EXPLO;
 		}
 
 		public List<string> GetLines(string inputFile)

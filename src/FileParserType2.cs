@@ -30,7 +30,7 @@ namespace Converter
 		}
 		public int GetParserType()
 		{
-			return 2;
+			return Globals.FILE_FORMAT_CSV;
 		}
 		public bool WithPyroDesc { get; set; }
 		public List<string> GetLines(string inputFile)

@@ -31,7 +31,7 @@ namespace Converter
 		}
 		public int GetParserType()
 		{
-			return 3;
+			return Globals.FILE_FORMAT_FIREMASTER;
 		}
 		public bool WithPyroDesc { get; set; }
 		public List<string> GetLines(string inputFile)

@@ -22,7 +22,7 @@ namespace Converter
 		}
 		public int GetParserType()
 		{
-			return 4;
+			return Globals.FILE_FORMAT_JALRINIX;
 		}
 		public bool WithPyroDesc { get; set; }
 		public List<string> GetLines(string inputFile)

@@ -1,13 +1,11 @@
 using System;
-using System.Windows;
 
 namespace Converter
 {
 	class Globals
 	{
 		/// <summary>
-		/// These values are stored in the INI file as the format number and must stay 1 to 4 to
-		/// match the FileFormatType getters.
+		/// These values are stored in the INI file as the format number and must stay 1 to 4.
 		/// </summary>
 		public const int FILE_FORMAT_EXPLO = 1;
 		public const int FILE_FORMAT_CSV = 2;

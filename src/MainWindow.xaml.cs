@@ -217,7 +217,7 @@ namespace Converter
 			get
 			{
 				int temp = 0;
-				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == 1)
+				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == Globals.FILE_FORMAT_EXPLO)
 				{
 					return true;
 				}
@@ -236,7 +236,6 @@ namespace Converter
 					return;
 				}
 
-				// FILE_FORMAT_EXPLO equals 1, matching the check for 1 in the getter above.
 				mIniData["common"]["FileFormatType"] = Globals.FILE_FORMAT_EXPLO.ToString();
 				OnPropertyChanged("FileFormatType1");
 				SaveIniFile();
@@ -247,7 +246,7 @@ namespace Converter
 			get
 			{
 				int temp = 0;
-				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == 2)
+				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == Globals.FILE_FORMAT_CSV)
 				{
 					return true;
 				}
@@ -275,7 +274,7 @@ namespace Converter
 			get
 			{
 				int temp = 0;
-				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == 3)
+				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == Globals.FILE_FORMAT_FIREMASTER)
 				{
 					return true;
 				}
@@ -302,7 +301,7 @@ namespace Converter
 			get
 			{
 				int temp = 0;
-				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == 4)
+				if (Int32.TryParse(mIniData["common"]["FileFormatType"], out temp) && temp == Globals.FILE_FORMAT_JALRINIX)
 				{
 					return true;
 				}
