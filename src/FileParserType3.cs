@@ -47,15 +47,15 @@ namespace Converter
 					{
 						while (reader.Read())
 						{
-							string tempStr = "";
+							string line = "";
 							for (int i = 0; i < reader.FieldCount; i++)
 							{
 								// Null cells become empty fields and every cell gets a trailing
 								// tab, so column indexes stay aligned and the line always ends
 								// with an empty field.
-								tempStr += reader.GetValue(i)?.ToString() + "\t";
+								line += reader.GetValue(i)?.ToString() + "\t";
 							}
-							lines.Add(tempStr);
+							lines.Add(line);
 						}
 					} while (reader.NextResult());
 				}

@@ -77,11 +77,11 @@ namespace Converter
 			string angle = "";
 			// A trailing signed number after a space or a no-break space, as in "Comet +15", is
 			// split off as the angle. The description is then trimmed to "Comet".
-			Match differenceMatch = Regex.Match(desc, @"[ \u00A0]([+-]\d+)$");
-			if (differenceMatch.Success)
+			Match angleMatch = Regex.Match(desc, @"[ \u00A0]([+-]\d+)$");
+			if (angleMatch.Success)
 			{
-				angle = differenceMatch.Groups[1].Value;
-				desc = desc.Substring(0, desc.Length - differenceMatch.Value.Length).TrimEnd();
+				angle = angleMatch.Groups[1].Value;
+				desc = desc.Substring(0, desc.Length - angleMatch.Value.Length).TrimEnd();
 			}
 			// Caliber is optional and becomes the PyroItem name when present.
 			string caliber = substr.Count > 4 ? substr[4] : "";

@@ -461,27 +461,27 @@ namespace Converter
 					// Sorted by delay, with ties kept in file order by the parse-time id; ids are
 					// then renumbered to match the output order.
 					data = data.OrderBy(item => item.delay).ThenBy(item => item.id).ToList();
-					int betweenPrev = 0;
+					int previousDelay = 0;
 					id = 0;
-					using (TextWriter log = File.CreateText(OutputFileName))
+					using (TextWriter writer = File.CreateText(OutputFileName))
 					{
-						log.WriteLine("[");
+						writer.WriteLine("[");
 						for (int i = 0; i < data.Count; i++)
 						{
 							DataItem item = data[i];
 							item.id = id;
 							// The gap from the previous cue; the first cue's gap is its own delay.
-							item.between = item.delay - betweenPrev;
-							betweenPrev = item.delay;
+							item.between = item.delay - previousDelay;
+							previousDelay = item.delay;
 							if (item.between < 0)
 							{
 								LogWindow.Items.Add("Between is less than 0. Row " + (i + 1));
 								break;
 							}
-							item.Write(log, i < data.Count - 1);
+							item.Write(writer, i < data.Count - 1);
 							id++;
 						}
-						log.WriteLine("]");
+						writer.WriteLine("]");
 					}
 					LogWindow.Items.Add("Wrote " + id + " items");
 				}
